@@ -107,7 +107,7 @@ public class LevelHandler : MonoBehaviour
             fileDestinations = Directory.GetFiles(Application.dataPath + "/Resources/Levels");
         }
 
-        List<string> stringNames = new List<string>();
+        HashSet<string> stringNames = new HashSet<string>();
 
         foreach (TextAsset x in textAssets)
         {

@@ -104,7 +104,7 @@ public class Movement : MonoBehaviour {
             speed = holdDirection.normalized * dashSpeed;
 			Vector2 dir = -holdDirection; // CORRECTION FOR DIRECTION
 			Vector2 size = GetComponent<BoxCollider2D>().size;
-			dashCollider(dir, size.x, 1); // Checks for what the direction is, with which colliders
+			if (name != "previewClone") dashCollider(dir, size.x, 1); // Checks for what the direction is, with which colliders
         }
         if(delays["dashTimer"] > dashLength || dashInterupted) { // This makes sure that they cannot walk super fast while dashing. (Maximum of 50% when dashing)
 			if (holdDirection.x != 0 && Mathf.Abs(speed.x) < maxHorSpeed) speed.x += acceleration * holdDirection.x;

@@ -1,0 +1,1 @@
+// A blank placeholder for the editor's outline shader.
