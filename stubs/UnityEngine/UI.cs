@@ -26,6 +26,19 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
+    // As in Unity, setting a UI element's value to a new one invokes its onValueChanged.
+    internal static class Change
+    {
+        internal static void Set<T>(ref T field, T value, UnityEvent<T> changed)
+        {
+            if (!EqualityComparer<T>.Default.Equals(field, value))
+            {
+                field = value;
+                changed.Invoke(value);
+            }
+        }
+    }
+
     public class Button : MonoBehaviour
     {
         public UnityEvent onClick = new UnityEvent();
@@ -50,14 +63,7 @@ namespace UnityEngine.UI
         public int value
         {
             get => chosen;
-            set
-            {
-                if (chosen != value)
-                {
-                    chosen = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
+            set => Change.Set(ref chosen, value, onValueChanged);
         }
 
         public void Show()
@@ -81,14 +87,7 @@ namespace UnityEngine.UI
         public string text
         {
             get => content;
-            set
-            {
-                if (content != value)
-                {
-                    content = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
+            set => Change.Set(ref content, value, onValueChanged);
         }
     }
 
@@ -100,14 +99,7 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => on;
-            set
-            {
-                if (on != value)
-                {
-                    on = value;
-                    onValueChanged.Invoke(value);
-                }
-            }
+            set => Change.Set(ref on, value, onValueChanged);
         }
     }
 
