@@ -32,7 +32,7 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            heldBefore = new HashSet<string>(held);
+            heldBefore = held;
             mouseBefore = mousePosition;
         }
 

@@ -14,18 +14,19 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object
         {
-            string folder = Path.GetDirectoryName(path);
-            return LoadAll<T>(folder).FirstOrDefault(asset => asset.name == Path.GetFileName(path));
+            return Files(Path.GetDirectoryName(path)).Where(file => Path.GetFileNameWithoutExtension(file) == Path.GetFileName(path))
+                .Select(Read).OfType<T>().FirstOrDefault();
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
+            return Files(path).Select(Read).OfType<T>().OrderBy(asset => asset.name, StringComparer.Ordinal).ToArray();
+        }
+
+        private static string[] Files(string path)
+        {
             string folder = Path.Combine(Application.dataPath, "Resources", path);
-            if (!Directory.Exists(folder))
-            {
-                return new T[0];
-            }
-            return Directory.GetFiles(folder).Select(Read).OfType<T>().OrderBy(asset => asset.name, StringComparer.Ordinal).ToArray();
+            return Directory.Exists(folder) ? Directory.GetFiles(folder) : new string[0];
         }
 
         public static T GetBuiltinResource<T>(string path) where T : Object, new()
