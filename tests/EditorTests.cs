@@ -71,8 +71,13 @@ public class EditorTests
         Assert.Equal(new[] { "2", "0", "objects_0", "9" }, new[] { "X", "Y", "SpriteName", "Layer" }.Select(Field));
         Assert.Equal(new[] { 0, 0 }, new[] { "ToggleType", "InteractionLayer" }.Select(name => GameObject.Find(name).GetComponent<Dropdown>().value));
 
-        Session.More("type X 4; type Y 2; frames 1");
+        Session.More("type X 4; type Y 2; frames 2");
         Assert.Equal(new Vector3(2, 1, 0), Session.At("Ground"));
+
+        Material outline = GameObject.Find("Ground").GetComponent<Renderer>().material;
+        Assert.Equal(1, outline.GetFloat("_MouseOver"));
+        Session.More(Click(200, 200, "left shift"));
+        Assert.Equal(0, outline.GetFloat("_MouseOver"));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,12 @@ public class PlayTests
         Assert.Contains("\n  Start (0.00, 1.00) Start|(0.00000, 1.00000, 0.00000)|0|objects_1|Both|11||Tangible|0|1|1|\n", shown);
         Assert.Contains("\nPlayer (0.00, 1.00)\n  Main Camera (0.00, 1.00)\n", shown);
         Assert.Null(GameObject.Find("Levels"));
+
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Session.Run("Game", "choose Levels 1; frames 30");
+        CultureInfo.CurrentCulture = before;
+        Assert.Equal(new Vector3(0, 1, 0), Session.At("Player"));
     }
 
     [Fact]
@@ -81,11 +88,13 @@ public class PlayTests
     }
 
     [Fact]
-    public void TheSpringThrowsThePlayerUpAndTheLastExitFindsNoLevel()
+    public void TheSpringThrowsThePlayerUpAndTheLastExitLeadsToTheLevelSelect()
     {
         Session.Run("Game", DashByTheButton + "; keys; frames 20");
         Assert.True(Session.At("Player").y > 2);
 
         Assert.Contains("Not a valid level name", Session.More("frames 60; keys a; frames 10"));
+        Assert.NotNull(GameObject.Find("Levels"));
+        Assert.Null(GameObject.Find("Player"));
     }
 }

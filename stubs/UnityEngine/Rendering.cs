@@ -42,6 +42,11 @@ namespace UnityEngine
         {
             floats[name] = value;
         }
+
+        public float GetFloat(string name)
+        {
+            return floats.TryGetValue(name, out float value) ? value : 0;
+        }
     }
 
     public class Renderer : Component

@@ -120,7 +120,7 @@ public class EditorHandler : MonoBehaviour
         }
 
         lastHovered = hoveredObjsNow;
-        lastSelectedObjects = selectedObjects;
+        lastSelectedObjects = new List<GameObject>(selectedObjects);
 
         if(linkedToObject)
         {

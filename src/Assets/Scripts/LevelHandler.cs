@@ -53,7 +53,11 @@ public class LevelHandler : MonoBehaviour
             }
             player.GetComponent<Movement>().clones.Clear();
         }
-        levelLoader.loadLevel($"{level}", this);
+        if (!levelLoader.loadLevel($"{level}", this))
+        {
+            goToLevelSelect(); // No such level, as after the last one.
+            return;
+        }
         player.GetComponent<Movement>().reset(start);
     }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using System;
+using System.Globalization;
 
 public class LoadLevel {
 
@@ -34,7 +35,7 @@ public class LoadLevel {
 		writer.Close();
 	}
 
-	public void loadLevel(string levelName, LevelHandler levelHandler = null) {
+	public bool loadLevel(string levelName, LevelHandler levelHandler = null) { // Returns false when there is no such level.
         foreach (Transform child in LevelHeader.transform) { // Destroy all objects in the level.
             GameObject.Destroy(child.gameObject);
         }
@@ -59,7 +60,7 @@ public class LoadLevel {
             } catch {
 				Debug.Log("Not a valid level name");
 				Debug.Log("Assets/Resources/" + path);
-				return;
+				return false;
 			}
 		}
         
@@ -103,6 +104,7 @@ public class LoadLevel {
 		}
 
 		dataHandler.GetObjectIds(LevelHeader);
+		return true;
 	}
     
 	// Returns a Vector3 based on a string.
@@ -113,7 +115,7 @@ public class LoadLevel {
 
 		string[] sArray = sVector.Split(',');
 
-		Vector3 result = new Vector3(float.Parse(sArray[0]), float.Parse(sArray[1]), float.Parse(sArray[2]));
+		Vector3 result = new Vector3(float.Parse(sArray[0], CultureInfo.InvariantCulture), float.Parse(sArray[1], CultureInfo.InvariantCulture), float.Parse(sArray[2], CultureInfo.InvariantCulture)); // Levels are written in the invariant culture.
 		return result;
 	}
 

@@ -30,6 +30,8 @@ public class Movement : MonoBehaviour {
     private List<string> frameInputs = new List<string>(); // INPUTS OF THE CURRENT FRAME
     private string[] possibleKeys = { "w", "a", "s", "d", "left shift", "space" }; // USED LATER TO CHECK EACH KEY AND IF IT WAS PRESSED
     private List<string> curInputs = new List<string>();
+    private string[] commandKeys = { "return", "backspace", "r", "tab" }; // KEYS THAT COMMAND CLONES AND THE VIEW
+    private List<string> lastHeldKeys = new List<string>(); // COMMAND KEYS HELD AT THE LAST FixedUpdate, SO A PRESS IS HANDLED ONCE
     private Dictionary<string, int> baseDelays = new Dictionary<string, int> {
 		{"dashTimer", 30}
 	}; // THIS IS FOR CLONES AS THEY NEED OTHER THINGS.
@@ -126,14 +128,14 @@ public class Movement : MonoBehaviour {
 
 		if (!isClone) // IF PLAYER, NOT CLONE (CLONES SHOULD NOT BE ABLE TO BOSS OTHER CLONES AROUND LIKE MAD LADS)
 		{
-			if (Input.GetKeyDown(KeyCode.Return)) // MAKE A NEW CLONE
+			if (pressed("return")) // MAKE A NEW CLONE
 			{
                 GameObject clone = Instantiate(Clone);
 				clones.Add(clone);
 				setCloneVars(clone.GetComponent<Movement>());
 				restartLevel();
 			}
-			else if (Input.GetKeyDown(KeyCode.Backspace)) // KILL A CLONE
+			else if (pressed("backspace")) // KILL A CLONE
 			{
 				restartLevel();
 				if (clones.Count > 0)
@@ -142,16 +144,17 @@ public class Movement : MonoBehaviour {
 					clones.RemoveAt(clones.Count - 1);
 				}
 			}
-			else if (Input.GetKeyDown("r")) // RESET INPUTS AND CLONES (MAIN PLAYER KEEPS INPUT HISTORY)
+			else if (pressed("r")) // RESET INPUTS AND CLONES (MAIN PLAYER KEEPS INPUT HISTORY)
 			{
 				restartLevel();
 			}
-			else if (Input.GetKeyDown(KeyCode.Tab)) // TAB VIEW
+			else if (pressed("tab")) // TAB VIEW
 			{
 				Transform newParent = Camera.main.transform.parent == transform ? previewClone.transform : transform;
 				Camera.main.gameObject.transform.SetParent(newParent);
 				Camera.main.transform.localPosition = Vector3.forward*-10;
 			}
+			lastHeldKeys = new List<string>(System.Array.FindAll(commandKeys, Input.GetKey));
 		}
 
 		//Collisions and further speed updates.
@@ -168,6 +171,10 @@ public class Movement : MonoBehaviour {
 			lastPos = transform.position;
 		}
 		
+	}
+
+	bool pressed(string key) { // FixedUpdate CAN RUN NONE OR SEVERAL TIMES IN A FRAME, SO GetKeyDown WOULD MISS OR REPEAT A PRESS
+		return Input.GetKey(key) && !lastHeldKeys.Contains(key);
 	}
 
 	Vector2 flat(Vector3 v) {
