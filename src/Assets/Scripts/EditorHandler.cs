@@ -82,9 +82,9 @@ public class EditorHandler : MonoBehaviour
 
         List<GameObject> hoveredObjsNow = new List<GameObject>();
 
-        foreach(GameObject hoveredObj in selectedObjects)
+        foreach(GameObject selectedObj in selectedObjects)
         {
-            hoveredObj.GetComponent<Renderer>().material.SetFloat("_MouseOver", 1);
+            selectedObj.GetComponent<Renderer>().material.SetFloat("_MouseOver", 1);
         }
 
         foreach (RaycastHit2D hits in totalHovered)
@@ -256,45 +256,44 @@ public class EditorHandler : MonoBehaviour
         string objName = uiAspect.name;
         if(uiAspect.GetType() == typeof(Dropdown))
         {
-            Dropdown upcU = (Dropdown)uiAspect;
+            Dropdown dropdown = (Dropdown)uiAspect;
             if(objName == "Objects") {
-                selectedObject = upcU.options[upcU.value].text;
+                selectedObject = dropdown.options[dropdown.value].text;
                 GameObject o = dataHandler.loadDefaultObject(selectedObject);
                 updateDirectEditor(o, -1);
                 Destroy(o);
                 mouse.GetComponent<SpriteRenderer>().sprite = dataHandler.getSprite(dataHandler.objectPrefabs[selectedObject][2].Trim());
             }
-            else if(objName == "ToggleType") toggleType = upcU.options[upcU.value].text;
-            else if(objName == "InteractionLayer") selectedCloneLayer = upcU.options[upcU.value].text;
+            else if(objName == "ToggleType") toggleType = dropdown.options[dropdown.value].text;
+            else if(objName == "InteractionLayer") selectedCloneLayer = dropdown.options[dropdown.value].text;
         }
         else if(uiAspect.GetType() == typeof(InputField))
         {
-            InputField upcU = (InputField)uiAspect;
-            if(objName == "LevelName") levelName = upcU.text;
+            InputField inputField = (InputField)uiAspect;
+            if(objName == "LevelName") levelName = inputField.text;
             else if(objName == "Snap") {
-                snapDistance = float.Parse(upcU.text) != 0 ? float.Parse(upcU.text) : 0.001f;
+                snapDistance = float.Parse(inputField.text) != 0 ? float.Parse(inputField.text) : 0.001f;
                 snapDistance /= 16f; 
             }
-            else if(objName == "SpriteName") selectedSprite = upcU.text != string.Empty ? upcU.text : "objects_0";
-            else if(objName == "Layer") selectedLayer = upcU.text != string.Empty ? int.Parse(upcU.text) : 9;
+            else if(objName == "SpriteName") selectedSprite = inputField.text != string.Empty ? inputField.text : "objects_0";
+            else if(objName == "Layer") selectedLayer = inputField.text != string.Empty ? int.Parse(inputField.text) : 9;
 
-            else if(objName == "YOffset") editorOffset.y = float.Parse(upcU.text) / 2;
-            else if(objName == "XOffset") editorOffset.x = float.Parse(upcU.text) / 2;
+            else if(objName == "YOffset") editorOffset.y = float.Parse(inputField.text) / 2;
+            else if(objName == "XOffset") editorOffset.x = float.Parse(inputField.text) / 2;
 
-            else if(objName == "Y") objectPos.y = float.Parse(upcU.text) / 2;
-            else if(objName == "X") objectPos.x = float.Parse(upcU.text) / 2;
+            else if(objName == "Y") objectPos.y = float.Parse(inputField.text) / 2;
+            else if(objName == "X") objectPos.x = float.Parse(inputField.text) / 2;
         }
         else if(uiAspect.GetType() == typeof(Toggle))
         {
-            Toggle upcU = (Toggle)uiAspect;
+            Toggle toggle = (Toggle)uiAspect;
             if(objName == "Tangibility")
             {
-                tangible = !upcU.isOn ? 0 : 1;
+                tangible = !toggle.isOn ? 0 : 1;
             }
         }
         else if(uiAspect.GetType() == typeof(Button))
         {
-            Button upcU = (Button)uiAspect;
             if (objName == "Save") levelLoader.saveLevel(levelName);
             else if (objName == "Load")
             {
@@ -360,6 +359,6 @@ public class EditorHandler : MonoBehaviour
 
     private bool intToBool(int x)
     {
-        return x >= 1 ? true : false;
+        return x >= 1;
     }
 }
