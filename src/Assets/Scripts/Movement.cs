@@ -197,11 +197,10 @@ public class Movement : MonoBehaviour {
 	//Master collision function which calls all other collision functions.
 	public void checkCollision(ref Vector3 position, ref Vector2 speed, ref bool grounded, Vector2 colSize) {
 		int layer = 1 << 9;
-		int inverted = layer;
 		Vector3 newPos = position + new Vector3(speed.x, speed.y, 0);
 		
 		//Check for walls.		
-		RaycastHit2D[] hits = Physics2D.BoxCastAll(newPos + Vector3.up*colSize.y/2, new Vector2(colSize.x, 0.01f), 0, Vector2.down, colSize.y, inverted);
+		RaycastHit2D[] hits = Physics2D.BoxCastAll(newPos + Vector3.up*colSize.y/2, new Vector2(colSize.x, 0.01f), 0, Vector2.down, colSize.y, layer);
 
 		float abss = -colSize.y/4f;
 		List<float> vertical = new List<float>();
@@ -209,7 +208,7 @@ public class Movement : MonoBehaviour {
 		foreach (RaycastHit2D hit in hits) {
 			if (hit.collider != null && canInteract (isClone, hit.collider.gameObject.GetComponent<LevelObject> ().cloneLayer, hit.collider.gameObject.GetComponent<LevelObject> ().tangible)) {
 				Vector2 dif = hit.point - flat (position);
-				RaycastHit2D[] Horhit = Physics2D.RaycastAll (position, dif, 2 * dif.magnitude, inverted);
+				RaycastHit2D[] Horhit = Physics2D.RaycastAll (position, dif, 2 * dif.magnitude, layer);
 				foreach (RaycastHit2D hit2 in Horhit) {
 					if (hit2.collider != null && canInteract (isClone, hit2.collider.gameObject.GetComponent<LevelObject> ().cloneLayer, hit2.collider.gameObject.GetComponent<LevelObject> ().tangible)) {
 						Vector2 normal = hit2.normal;
@@ -313,7 +312,7 @@ public class Movement : MonoBehaviour {
 	}
 	void dashCollider(Vector2 direction, float colX, float distance) { // Checks on dash for what it hits, and assigns stuff if it goes well. (dash should use two steps)
 		Vector3 newPos = transform.position - colliderOffset;
-		LayerMask inverted = (LayerMask)(-257);
+		LayerMask inverted = -257;
 		RaycastHit2D[] hits = Physics2D.BoxCastAll (newPos, new Vector2 (colX, 0.001f), V2ToDegrees(direction), direction, direction.magnitude != 0 ? distance : 0.001f, inverted);
 
 		foreach (RaycastHit2D hit in hits) {
