@@ -46,8 +46,7 @@ public class LoadLevel {
 		string path = "Levels/" + levelName;
 		string stringData = null;
 		try {
-			Resources.Load(path);                    // Load the level in.
-			TextAsset fileLoad = (TextAsset)Resources.Load(path);
+			TextAsset fileLoad = (TextAsset)Resources.Load(path); // Load the level in.
 			stringData = fileLoad.text;
 
 		} catch {
