@@ -16,8 +16,7 @@ public class DataHandler : MonoBehaviour
             objectSprites.Add(sprite.name, sprite);
         }
 
-        TextAsset defaultObjectData;
-        defaultObjectData = Resources.Load("Objects/Object Data") as TextAsset;
+        TextAsset defaultObjectData = Resources.Load("Objects/Object Data") as TextAsset;
         string[] defaultObjectDataRaw = defaultObjectData.text.Split('{', '}');
         for (int i = 0; i < defaultObjectDataRaw.Length - 1; i += 2)
         {

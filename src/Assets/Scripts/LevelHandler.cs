@@ -53,7 +53,7 @@ public class LevelHandler : MonoBehaviour
             }
             player.GetComponent<Movement>().clones.Clear();
         }
-        if (!levelLoader.loadLevel($"{level}", this))
+        if (!levelLoader.loadLevel(level, this))
         {
             goToLevelSelect(); // No such level, as after the last one.
             return;
